@@ -119,10 +119,15 @@ public class AdmobManager : Singleton<AdmobManager>
     {
         if (!admobConfig.bannerShow)
             return;
+        if (bannerView == null)
+            RequestBanner();
+        bannerView.Show();
     }
 
     public void HideBanner()
     {
+        if (bannerView != null)
+            bannerView.Hide();
     }
 
     /// <summary>

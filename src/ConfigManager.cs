@@ -536,7 +536,7 @@ public partial class ConfigManager : MonoBehaviour {
 	}
 
     static string betaPrefix = "beta20171225";
-    static string analyticVersion = "2.1.35";
+    public static string analyticVersion = "2.1.35";
 
     public static int maxAILevel = 5;
 
