@@ -26,7 +26,7 @@ public static class Scenes {
         Transform c = gui.transform;
         gui.buttonBackHome = Btn(c, "BtnBackHome", "HOME", gui.OnClickBackHome).gameObject;
         gui.buttonBackHome.SetActive(false);
-        gui.buttonUserInfo = Btn(c, "BtnUserInfo", "USER", gui.OnClickUserInfo).gameObject;
+        gui.buttonUserInfo = Btn(c, "BtnUserInfo", "USER", null).gameObject;
 
         TopBar topBar = Add<TopBar>("TopBar", c);
         topBar.textGold = Txt(topBar.transform, "Gold");

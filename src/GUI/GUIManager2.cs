@@ -18,8 +18,4 @@ public class GUIManager2 : MonoBehaviour {
                 popUp.Close();
         }
     }
-
-    public void OnClickUserInfo() {
-        PopUpWarning.instance.Show("ACCOUNT", "Level " + (int)ConfigManager.GetMyAccountLevel() + "\nVIP " + UserStats.GetFromMyStats(UserStatType.vipLevel));
-    }
 }

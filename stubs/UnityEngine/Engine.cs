@@ -153,7 +153,7 @@ namespace UnityEngine {
             if (c.awoken) c.Call("OnDestroy");
             c.destroyed = true;
             components.Remove(c);
-            Engine.timers.RemoveAll(t => t.owner == c);
+            Engine.timers.RemoveAll(t => ReferenceEquals(t.owner, c));
         }
 
         internal void DestroyTree() {
@@ -214,7 +214,7 @@ namespace UnityEngine {
         }
 
         public void CancelInvoke() {
-            Engine.timers.RemoveAll(t => t.owner == this && !t.coroutine);
+            Engine.timers.RemoveAll(t => ReferenceEquals(t.owner, this) && !t.coroutine);
         }
 
         public Coroutine StartCoroutine(IEnumerator routine) {
@@ -233,7 +233,7 @@ namespace UnityEngine {
         }
 
         public void StopAllCoroutines() {
-            Engine.timers.RemoveAll(t => t.owner == this && t.coroutine);
+            Engine.timers.RemoveAll(t => ReferenceEquals(t.owner, this) && t.coroutine);
         }
     }
 
@@ -326,7 +326,7 @@ namespace UnityEngine {
                 c.enableCalled = false;
                 c.Call("OnDisable");
             }
-            if (!c.gameObject.activeInHierarchy || c.gameObject.destroyed) timers.RemoveAll(t => t.owner == c && t.coroutine);
+            if (!c.gameObject.activeInHierarchy || c.gameObject.destroyed) timers.RemoveAll(t => ReferenceEquals(t.owner, c) && t.coroutine);
         }
 
         /// <summary>One frame: pending Starts, then the Invokes and coroutines that are due.</summary>
