@@ -5,12 +5,15 @@
 //   ads fill|nofill|watch|skip   choose the ad network's next outcomes; "ads" alone prints the ads log
 //   advance SECONDS          move the clock on
 //   ingame | menu            load the in-game GUI or the menu scene
-//   texts | analytics | save print the visible texts, the analytics log, the save
+//   texts | analytics        print the visible texts, the analytics log
+//   save [PATH]              print the save, or the part at a dotted path such as promo.packIds
+//   set PATH VALUE           set a value of the save, e.g. set boughtDiamonds 1200
 using System;
 using System.Linq;
 using System.Reflection;
 using Firebase.Analytics;
 using GoogleMobileAds.Api;
+using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -75,12 +78,27 @@ static class Program {
                 Console.WriteLine(string.Join("\n", FirebaseAnalytics.log));
                 break;
             case "save":
-                Console.WriteLine(ConfigManager.DATA_GAMESAVE.ToJsonFresh());
+                Console.WriteLine(Node(words.Length > 1 ? words[1] : null).ToJsonFresh());
+                break;
+            case "set":
+                int dot = words[1].LastIndexOf('.');
+                long number;
+                Node(dot < 0 ? null : words[1].Substring(0, dot))[words[1].Substring(dot + 1)] = long.TryParse(words[2], out number) ? new JsonData(number)
+                    : words[2] == "true" || words[2] == "false" ? new JsonData(words[2] == "true") : new JsonData(words[2]);
                 break;
             default:
                 Console.WriteLine("unknown command " + words[0]);
                 break;
         }
+    }
+
+    // A node of the save by its dotted path, e.g. promo.packIds; the whole save for null.
+    static JsonData Node(string path) {
+        JsonData node = ConfigManager.DATA_GAMESAVE;
+        if (path != null)
+            foreach (string key in path.Split('.'))
+                node = node.IsArray ? node[int.Parse(key)] : node[key];
+        return node;
     }
 
     static string PathOf(Transform t) {
@@ -91,8 +109,9 @@ static class Program {
     static void Call(string name, string[] args) {
         int dot = name.LastIndexOf('.');
         Type type = typeof(ConfigManager).Assembly.GetType(name.Substring(0, dot));
-        MethodInfo method = type.GetMethods().First(m => m.Name == name.Substring(dot + 1)
-            && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional || typeof(Delegate).IsAssignableFrom(p.ParameterType)));
+        MethodInfo method = type.GetMethods().First(m => m.Name == name.Substring(dot + 1) && m.GetParameters().Skip(args.Length)
+            .All(p => p.IsOptional || typeof(Delegate).IsAssignableFrom(p.ParameterType)) && (m.GetParameters().Length >= args.Length
+            || m.GetParameters().Last().ParameterType == typeof(string[])));
         object target = null;
         if (!method.IsStatic) {
             PropertyInfo instance = type.GetProperty("instance", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)

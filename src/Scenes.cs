@@ -169,6 +169,7 @@ public static class Scenes {
         popUp.textContent = Txt(popUp.transform, "Text");
         Btn(popUp.transform, "BtnOk", "OK", popUp.Close);
         gui.inputBlocker = Obj("InputBlocker", gui.transform, false);
+        Txt(gui.inputBlocker.transform, "Text", "INPUT BLOCKED");
         gui.gameObject.SetActive(true);
     }
 
