@@ -228,7 +228,7 @@ public class PopUpStore : PopUpBase2 {
         // After a detour to buy diamonds, Close first returns to the previous category and leaves
         // the pop-up open; a second Close actually closes it.
         if (backCatIndex >= 0) {
-            RenderContent(backCatIndex);
+            selectedCategoryIndex = backCatIndex;
             return;
         }
         base.Close();
