@@ -213,10 +213,6 @@ namespace UnityEngine {
             Engine.Add(time, () => Call(methodName), this, false);
         }
 
-        public void CancelInvoke() {
-            Engine.timers.RemoveAll(t => ReferenceEquals(t.owner, this) && !t.coroutine);
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine) {
             if (!gameObject.activeInHierarchy) {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
@@ -237,7 +233,7 @@ namespace UnityEngine {
         }
     }
 
-    public class Transform : Component, IEnumerable {
+    public class Transform : Component {
         internal List<Transform> children = new List<Transform>();
         Transform parentTransform;
 
@@ -251,9 +247,6 @@ namespace UnityEngine {
             if (!gameObject.destroyed && was != gameObject.activeInHierarchy) gameObject.Propagate(!was);
         }
 
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
-
         public Transform Find(string path) {
             Transform t = this;
             foreach (string part in path.Split('/')) {
@@ -262,8 +255,6 @@ namespace UnityEngine {
             }
             return t;
         }
-
-        public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
     }
 
     public class RectTransform : Transform {
@@ -280,7 +271,6 @@ namespace UnityEngine {
 
     public static class Time {
         public static float time { get { return (float)Engine.now; } }
-        public static float deltaTime { get; internal set; }
     }
 
     /// <summary>
@@ -301,7 +291,7 @@ namespace UnityEngine {
         static List<Component> pendingStart = new List<Component>();
         static long order;
         internal static double now;
-        public static int frameCount { get; private set; }
+        static int frameCount;
 
         /// <summary>Runs the action on a later step, once the delay has passed.</summary>
         public static void Schedule(float delay, Action action) { Add(delay, action, null, false); }
@@ -333,7 +323,6 @@ namespace UnityEngine {
         public static void Step(float deltaTime) {
             frameCount++;
             now += deltaTime;
-            Time.deltaTime = deltaTime;
             List<Component> starting = pendingStart.ToList();
             pendingStart.Clear();
             foreach (Component c in starting) {
