@@ -42,6 +42,7 @@ public class AdmobManager : Singleton<AdmobManager>
     #region INIT
     public override void Awake()
     {
+        base.Awake();
         // These overwrite whatever the Inspector set for APP_ID, VIDEO_ID and INTERSTITIAL_ID.
         // BANNER_ID is not overwritten.
         APP_ID = ANDROID_APP_ID;
@@ -49,8 +50,12 @@ public class AdmobManager : Singleton<AdmobManager>
         INTERSTITIAL_ID = ANDROID_INTERSTITIAL_ID;
         DontDestroyOnLoad(gameObject);
         var count = FindObjectsOfType<AdmobManager>();
-        if (count.Length > 1)
-            Destroy(count[1].gameObject);
+        // The manager that woke first stays; a later one (from a scene that holds one) goes.
+        if (count.Length > 1 && Instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
 
         // Handlers are attached before any load, so the loaded or failed event can always clear
         // isRequestingInt.
@@ -146,8 +151,8 @@ public class AdmobManager : Singleton<AdmobManager>
 
     public void ShowVideo()
     {
-        // The callback is not replaced here, so the result goes to the last callback passed to
-        // ShowRewardBasedVideo.
+        // The callback is not replaced here, so the result goes to the callback of the last
+        // ShowRewardBasedVideo if that one has not been reported yet.
         if (videoAds.IsLoaded())
         {
             videoAds.Show();
@@ -198,6 +203,7 @@ public class AdmobManager : Singleton<AdmobManager>
             if (failedVideoShows > maxFailedVideoShows)
             {
                 RequestRewardBasedVideo();
+                failedVideoShows = 0;
                 // The menu popup takes priority over the in-game one. If neither GUI exists, no
                 // popup is shown.
                 if (GUIManager2.instance != null)
@@ -297,7 +303,12 @@ public class AdmobManager : Singleton<AdmobManager>
         }
         isRequestingInt = true;
 
-
+        // An interstitial object shows only once, so each load takes a new one.
+        interstitial = new InterstitialAd(INTERSTITIAL_ID);
+        interstitial.OnAdLoaded += this.HandleInterstitialLoaded;
+        interstitial.OnAdFailedToLoad += this.HandleInterstitialFailedToLoad;
+        interstitial.OnAdOpening += this.HandleInterstitialOpened;
+        interstitial.OnAdClosed += this.HandleInterstitialClosed;
         interstitial.LoadAd(createAdRequest());
     }
 
@@ -312,10 +323,6 @@ public class AdmobManager : Singleton<AdmobManager>
     private void ActualRequestRewardBasedVideo()
     {
         Debug.Log("REQUEST REWARD BASED VIDEO");
-
-        // Reset before the in-flight check, so the failed-show count restarts even when no new
-        // load starts.
-        failedVideoShows = 0;
 
         try
         {
@@ -445,12 +452,13 @@ public class AdmobManager : Singleton<AdmobManager>
 
     public void HandleVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
     {
-        // A load failure reports ERROR to the last stored callback, even if no show is pending.
+        // A load failure reports ERROR to a caller whose video has not been reported yet, once.
         AdsCallback adsCallback = new AdsCallback();
         adsCallback.result = AdsCallback.RESULT.ERROR;
         adsCallback.text = "Video is loading...Please try again!";
         if (!object.ReferenceEquals(CoinCallback, null))
             CoinCallback(adsCallback);
+        CoinCallback = null;
 
         // The flag must be cleared before the retry below, or CheckVideo passes and the in-flight
         // guard returns without loading. The retry has no delay.
@@ -492,7 +500,7 @@ public class AdmobManager : Singleton<AdmobManager>
 
         if (!object.ReferenceEquals(CoinCallback, null))
             CoinCallback(adsCallback);
-
+        CoinCallback = null;
 
         DebugManager.Log("HandleVideoClosed: " + adsCallback.result.ToString());
 

@@ -45,10 +45,10 @@ public class AdsJobTests : SceneTest {
         AdmobManager.Instance.ShowRewardBasedVideo(callback);
         AdNetwork.fill = false;
         Engine.Step(0f);
-        Engine.Advance(1f);
         AdmobManager.Instance.ShowRewardBasedVideo(callback);
-        Assert.Equal(new[] { AdsCallback.RESULT.SUCCESS, AdsCallback.RESULT.SKIP, AdsCallback.RESULT.ERROR,
-            AdsCallback.RESULT.NOT_DONE }, results);
+        Engine.Advance(1f);
+        Assert.Equal(new[] { AdsCallback.RESULT.SUCCESS, AdsCallback.RESULT.SKIP, AdsCallback.RESULT.NOT_DONE,
+            AdsCallback.RESULT.ERROR }, results);
         // At start, on each close (preload) and at once after the failed load.
         Assert.Equal(4, AdNetwork.log.Count(l => l.StartsWith("video requested")));
         Assert.Equal(new[] { "event AdmobVideoLoaded", "event AdmobVideoOpen", "event AdmobVideoSuccess", "event AdmobVideoLoaded",
@@ -134,6 +134,7 @@ public class AdsRuleTests : SceneTest {
         Engine.Advance(0.2f);
         Assert.Equal(2, Requests("interstitial"));
         Engine.Advance(1f);
+        Assert.True(ads.CheckAds());
         ads.admobConfig.showType = 0;
         ads.ShowInterstitial();
         Engine.Advance(11f);

@@ -120,7 +120,7 @@ public class PopUpStoreTests : SceneTest {
         Assert.True(Shown("Canvas/PopUpStore"));
         Assert.False(Shown(Offers + "diamond_1"));
         Assert.Equal("20", TextAt(Store + "BtnRefresh/Cost"));
-        Assert.True(Shown(Menu + "limited/Selected")); // fails: Close renders limited but keeps diamond selected
+        Assert.True(Shown(Menu + "limited/Selected")); // the selection returns with the content
         Click(Store + "BtnClose");
         Assert.False(Shown("Canvas/PopUpStore"));
         Assert.False(Shown("Canvas/BtnBackHome"));

@@ -86,17 +86,17 @@ namespace GoogleMobileAds.Api {
 
         public bool IsLoaded() { return loaded; }
 
-        protected void Load(AdRequest request, string adUnitId) {
+        protected void Load(AdRequest request, string adUnitId, bool usable = true) {
             if (request == null) throw new ArgumentNullException(nameof(request));
             AdNetwork.Add(kind + " requested " + adUnitId);
             Engine.Schedule(AdNetwork.loadSeconds, () => {
-                if (AdNetwork.fill) {
+                if (AdNetwork.fill && usable) {
                     loaded = true;
                     AdNetwork.Add(kind + " loaded");
                     OnAdLoaded?.Invoke(this, EventArgs.Empty);
                 } else {
                     AdNetwork.Add(kind + " failed to load");
-                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = usable ? "No fill" : "Ad object already used" });
                 }
             });
         }
@@ -115,14 +115,16 @@ namespace GoogleMobileAds.Api {
         }
     }
 
+    /// <summary>Used once: after a show, a load on the same object fails.</summary>
     public class InterstitialAd : AdBase {
         string adUnitId;
+        bool used;
         protected override string kind { get { return "interstitial"; } }
 
         public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 
-        public void LoadAd(AdRequest request) { Load(request, adUnitId); }
-        public void Show() { Open(null); }
+        public void LoadAd(AdRequest request) { Load(request, adUnitId, !used); }
+        public void Show() { used |= loaded; Open(null); }
     }
 
     public class RewardBasedVideoAd : AdBase {
