@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The jobs of issue 4, one test each, through the scene's AdmobManager and AnalyticManager.
+/// The ads and analytics jobs, one test each, through the scene's AdmobManager and AnalyticManager.
 /// </summary>
 public class AdsJobTests : SceneTest {
     [Fact]

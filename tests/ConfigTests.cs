@@ -4,7 +4,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-/// <summary>ConfigManager's jobs (issue 3) and their rules, on the shipped config and new-game save.</summary>
+/// <summary>ConfigManager's jobs and their rules, on the shipped config and new-game save.</summary>
 public class ConfigTests : SceneTest {
     static readonly string[] Daily = { "daily_gold", "daily_gem", "daily_cube" };
     static JsonData Save { get { return ConfigManager.DATA_GAMESAVE; } }
@@ -23,7 +23,7 @@ public class ConfigTests : SceneTest {
 
     static JsonData Promos { get { return ConfigManager.categorizedInventoryConfig["promo"]; } }
 
-    // Job 1
+    // Promo rotation
     [Fact]
     public void PromoOffersTodaysStarterPackOthersWithoutDiscount() {
         Save["promoSeen"] = true;
@@ -96,7 +96,7 @@ public class ConfigTests : SceneTest {
         Assert.True(Save["promoSeen"].ToBool());
     }
 
-    // Job 2
+    // Daily reset
     [Fact]
     public void DailyResetZeroesCountersAndRenewsSaleQueueFromRemoteConfig() {
         string queue = ConfigManager.popUpSaleQueue;
@@ -132,7 +132,7 @@ public class ConfigTests : SceneTest {
         Assert.Equal(0, Save["refreshed"]["promo"].ToInt());
     }
 
-    // Job 3
+    // Timed events
     [Fact]
     public void EventRunsConfiguredDurationAndRepeatsOnSchedule() {
         DateTime t0 = Now;
@@ -176,7 +176,7 @@ public class ConfigTests : SceneTest {
         Assert.True(Save["events"]["ftx2"].ContainsKey("next"));
     }
 
-    // Job 4
+    // Account level
     [Fact]
     public void AccountExpRaisesLevelScoreNotificationAndProperty() {
         Save["userStats"]["userExp"] = 169;
@@ -196,7 +196,7 @@ public class ConfigTests : SceneTest {
         Assert.Equal(50f, ConfigManager.GetAccountLevel(int.MaxValue), 4);
     }
 
-    // Job 5
+    // VIP
     [Fact]
     public void VipLevelFromBoughtDiamondsGivesTierRewardsAndPopUp() {
         Save["boughtDiamonds"] = 100;
@@ -224,7 +224,7 @@ public class ConfigTests : SceneTest {
         Assert.False(PopUpCongratulationArenaEnd.instance.isOpened);
     }
 
-    // Job 6
+    // Exp fragments
     [Fact]
     public void ExpFragmentDropsOfEnemyClassAndUseGivesClassBonus() {
         for (int i = 1; i <= 6; i++)
@@ -250,7 +250,7 @@ public class ConfigTests : SceneTest {
         Assert.Equal(100, Save["bosses"]["Hulk"]["exp"].ToInt());
     }
 
-    // Job 7
+    // Read-outs
     [Fact]
     public void ProgressReadOutsOfTheNewGame() {
         Assert.Equal(5442, ConfigManager.GetAccountPower());
@@ -285,7 +285,7 @@ public class ConfigTests : SceneTest {
         Assert.Equal(1, ConfigManager.GetFurthestPlanet(0));
     }
 
-    // Job 8
+    // Power-difference scaling
     [Fact]
     public void PowerDifferenceScalesAndWeakerEnemyCutsExpFaster() {
         Assert.Equal(0.5f, ConfigManager.CalcPRD(0.01f, 200, 100, false), 4);
