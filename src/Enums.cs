@@ -1,6 +1,6 @@
 /// <summary>
-/// The store's categories in menu order; ConfigManager.storeCategoryIds lists their names, and
-/// PopUpStore.AnswerBuyDiamond relies on diamond being index 11.
+/// The store's categories in menu order; ConfigManager.storeCategoryIds lists their names in the
+/// same order, so a category's value is its menu index.
 /// </summary>
 public enum StoreCategory { promo, limited, potions, boosts, cubes, gold, heroes, skins, emblems, fragments, stamina, diamond, exchange, misc }
 

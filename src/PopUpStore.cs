@@ -170,14 +170,14 @@ public class PopUpStore : PopUpBase2 {
 
         // A new loop is started on every open; each loop keeps running until the component is
         // disabled or destroyed.
-        StartCoroutine(RefreshPerMin());
+        StartCoroutine(RefreshPerSecond());
     }
 
     /// <summary>
-    /// Despite the name, this runs once per second and reschedules itself by starting a new
-    /// coroutine instead of looping.
+    /// Runs once per second and reschedules itself by starting a new coroutine instead of
+    /// looping.
     /// </summary>
-    IEnumerator RefreshPerMin() {
+    IEnumerator RefreshPerSecond() {
         if (selectedCategoryId == StoreCategory.promo.ToString()) {
             DisplayPromoShopTimeLeft();
         } else if (selectedCategoryId == StoreCategory.limited.ToString()) {
@@ -191,7 +191,7 @@ public class PopUpStore : PopUpBase2 {
         }
 
         yield return new WaitForSeconds(1f);
-        StartCoroutine(RefreshPerMin());
+        StartCoroutine(RefreshPerSecond());
     }
 
     void DisplayLimitedShopTimeLeft() {
@@ -462,9 +462,9 @@ public class PopUpStore : PopUpBase2 {
     void AnswerBuyDiamond(bool ans) {
         if (ans) {
             backCatIndex = selectedCategoryIndex;
-            // Jumps to the category at index 11, and records the current one so Close can return
-            // to it.
-            selectedCategoryIndex = 11;
+            // Jumps to the diamond category, and records the current one so Close can return to
+            // it.
+            selectedCategoryIndex = (int)StoreCategory.diamond;
         }
     }
 
@@ -473,11 +473,11 @@ public class PopUpStore : PopUpBase2 {
         // Each of the first two refreshes of the day raises the cost by refreshCostAdd. With a
         // base of 50 and an addition of 25, the costs are 50, 75, then 100 from the third refresh
         // on.
-        float freebiesUsed = Mathf.Clamp(ConfigManager.DATA_GAMESAVE["refreshed"][StoreCategory.promo.ToString()].ToInt(), 0, 2);
+        float refreshesUsed = Mathf.Clamp(ConfigManager.DATA_GAMESAVE["refreshed"][StoreCategory.promo.ToString()].ToInt(), 0, 2);
         refreshCost = ConfigManager.CONFIG_Game["refreshCost"][StoreCategory.promo.ToString()].ToInt();
         int refreshCostAdd = ConfigManager.CONFIG_Game["refreshCostAdd"][StoreCategory.promo.ToString()].ToInt();
-        if (freebiesUsed > 0) {
-            refreshCost += Mathf.RoundToInt(refreshCostAdd * freebiesUsed);
+        if (refreshesUsed > 0) {
+            refreshCost += Mathf.RoundToInt(refreshCostAdd * refreshesUsed);
         }
         txtRefreshCost.text = refreshCost.ToString();
         // The cost turns red when the diamond balance cannot cover it.
