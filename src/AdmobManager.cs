@@ -49,9 +49,9 @@ public class AdmobManager : Singleton<AdmobManager>
         VIDEO_ID = ANDROID_VIDEO_ID;
         INTERSTITIAL_ID = ANDROID_INTERSTITIAL_ID;
         DontDestroyOnLoad(gameObject);
-        var count = FindObjectsOfType<AdmobManager>();
+        var managers = FindObjectsOfType<AdmobManager>();
         // The manager that woke first stays; a later one (from a scene that holds one) goes.
-        if (count.Length > 1 && Instance != this)
+        if (managers.Length > 1 && Instance != this)
         {
             Destroy(gameObject);
             return;
@@ -196,7 +196,7 @@ public class AdmobManager : Singleton<AdmobManager>
             AdsCallback adsCallback = new AdsCallback();
             adsCallback.result = AdsCallback.RESULT.NOT_DONE;
             adsCallback.text = "Video's loading...Please try again!";
-            if (!object.ReferenceEquals(CoinCallback, null))
+            if (CoinCallback != null)
                 CoinCallback(adsCallback);
 
             failedVideoShows++;
@@ -273,9 +273,7 @@ public class AdmobManager : Singleton<AdmobManager>
     /// </summary>
     public void RequestBanner()
     {
-        string adUnitId = BANNER_ID;
-
-        bannerView = new BannerView(adUnitId, adSize, admobPosition);
+        bannerView = new BannerView(BANNER_ID, adSize, admobPosition);
 
         // Register for ad events.
         bannerView.OnAdLoaded += this.HandleAdLoaded;
@@ -332,9 +330,8 @@ public class AdmobManager : Singleton<AdmobManager>
             }
             isRequestingRewardBasedVideo = true;
 
-            var adUnitId = VIDEO_ID;
             NewVideoAds();
-            videoAds.LoadAd(createAdRequest(), adUnitId);
+            videoAds.LoadAd(createAdRequest(), VIDEO_ID);
         }
         catch (Exception ex)
         {
@@ -344,16 +341,16 @@ public class AdmobManager : Singleton<AdmobManager>
 
     private AdRequest createAdRequest()
     {
-        AdRequest.Builder b = (new AdRequest.Builder());
+        AdRequest.Builder builder = new AdRequest.Builder();
 
         // testDeviceIds must not be null, because foreach over a null array throws.
         foreach (var id in testDeviceIds)
         {
-            b.AddTestDevice(id);
+            builder.AddTestDevice(id);
         }
 
         // These fixed targeting values go into every banner, interstitial and video request.
-        b.AddTestDevice(AdRequest.TestDeviceSimulator)
+        builder.AddTestDevice(AdRequest.TestDeviceSimulator)
                      .AddTestDevice("0123456789ABCDEF0123456789ABCDEF")
                      .AddKeyword("game")
                      .SetGender(Gender.Male)
@@ -362,7 +359,7 @@ public class AdmobManager : Singleton<AdmobManager>
                      .AddExtra("color_bg", "9B30FF")
                      ;
 
-        return b.Build();
+        return builder.Build();
     }
     #endregion
     #region BANNER
@@ -456,7 +453,7 @@ public class AdmobManager : Singleton<AdmobManager>
         AdsCallback adsCallback = new AdsCallback();
         adsCallback.result = AdsCallback.RESULT.ERROR;
         adsCallback.text = "Video is loading...Please try again!";
-        if (!object.ReferenceEquals(CoinCallback, null))
+        if (CoinCallback != null)
             CoinCallback(adsCallback);
         CoinCallback = null;
 
@@ -498,7 +495,7 @@ public class AdmobManager : Singleton<AdmobManager>
             AnalyticManager.Instance.ReportEvent(EventCategory.AdmobVideoSkipped.ToString());
         }
 
-        if (!object.ReferenceEquals(CoinCallback, null))
+        if (CoinCallback != null)
             CoinCallback(adsCallback);
         CoinCallback = null;
 
