@@ -53,7 +53,7 @@ public partial class ConfigManager : MonoBehaviour {
             // Clear Data
             DATA_GAMESAVE["promo"] = JsonMapper.ToObject("{}");
             // nextRefresh
-            DATA_GAMESAVE["promo"]["nextRefresh"] = (now.AddDays(1)).Ticks;
+            DATA_GAMESAVE["promo"]["nextRefresh"] = now.AddDays(1).Ticks;
 
 
             if (isStarter) {
@@ -277,15 +277,15 @@ public partial class ConfigManager : MonoBehaviour {
         }
         // A restart resets "end" from the current server time. It does not extend the old end.
         DATA_GAMESAVE["events"][curEvent]["end"] = new JsonData((serverTime + evDur).Ticks);
-        if (ConfigManager.CONFIG_Game["events"][curEvent].ContainsKey("repeatAfter")) {
+        if (CONFIG_Game["events"][curEvent].ContainsKey("repeatAfter")) {
             // The next start is the end plus repeatAfter days. For example, duration 3 and
             // repeatAfter 4, started on day 0, end on day 3 and restart on day 7.
             DATA_GAMESAVE["events"][curEvent]["next"] = new JsonData((serverTime + evDur +
-                TimeSpan.FromDays(ExtensionMethods.ToFloat(ConfigManager.CONFIG_Game["events"][curEvent]["repeatAfter"]))).Ticks);
+                TimeSpan.FromDays(ExtensionMethods.ToFloat(CONFIG_Game["events"][curEvent]["repeatAfter"]))).Ticks);
         }
         
         if (saveGame) {
-            ConfigManager.SaveGame();
+            SaveGame();
         }
     }
 
@@ -387,7 +387,7 @@ public partial class ConfigManager : MonoBehaviour {
         {
             int offset = accountLevelExpReqTotal[(int)res];
             int restExp = accExp - offset;
-            res += (float)restExp / (float)accountLevelExpReqMono[(int)res + 1];
+            res += (float)restExp / accountLevelExpReqMono[(int)res + 1];
         }
         return res;
     }
@@ -417,15 +417,15 @@ public partial class ConfigManager : MonoBehaviour {
     }
 
     public static int GetTotalGalaxyWonNodes() {
-        int eds = 0;
+        int wonNodes = 0;
         for (int s = 0; s < DATA_GAMESAVE["galaxy"].Count; s++) {
             for (int p = 0; p < DATA_GAMESAVE["galaxy"][s]["planets"].Count; p++) {
                 if (ExtensionMethods.ContainsKey(DATA_GAMESAVE["galaxy"][s]["planets"][p], "defeatedEnemies")) {
-                    eds += DATA_GAMESAVE["galaxy"][s]["planets"][p]["defeatedEnemies"].Count;
+                    wonNodes += DATA_GAMESAVE["galaxy"][s]["planets"][p]["defeatedEnemies"].Count;
                 }
             }
         }
-        return eds;
+        return wonNodes;
     }
 
     /// <summary>
@@ -508,11 +508,11 @@ public partial class ConfigManager : MonoBehaviour {
             // With no previous tier, the popup shows only the new tier.
             if (oldLevel == 0) {
                 PopUpCongratulationArenaEnd.instance.Show(items, string.Empty, string.Empty, "Vip " + level, CONFIG_VIP.GetKeyByIndex(level-1), 0, 2, () => {
-                    ConfigManager.RefreshVIP();
+                    RefreshVIP();
                 });
             } else {
                 PopUpCongratulationArenaEnd.instance.Show(items, "Vip " + oldLevel, CONFIG_VIP.GetKeyByIndex(oldLevel-1), "Vip " + level, CONFIG_VIP.GetKeyByIndex(level-1), 0, 1, () => {
-                    ConfigManager.RefreshVIP();
+                    RefreshVIP();
                 });
             }
         }
@@ -583,10 +583,10 @@ public partial class ConfigManager : MonoBehaviour {
     public static float planetBonus_Fire_Burned = 1f;
 
     // ASSETS and PREFABS PATHS
-    public static float staminaPerSec = 0.0000555555555555556f;
     /// <summary>
     /// staminaPerSec is 1/18000, so 1 unit of stamina refills in 18000 seconds, which is 5 hours.
     /// </summary>
+    public static float staminaPerSec = 0.0000555555555555556f;
     public static float staminaCostInit = 0.1f;
     public static float staminaCostPerSlot = 0.05f;
     public static string iconPath_item = "Prefabs/GUI2/ItemIcons/";
@@ -820,7 +820,6 @@ public partial class ConfigManager : MonoBehaviour {
     /// then added to every slot.
     /// </summary>
     public static string GetExpFragDropId(HeroClass enemyClass, float enemyPR, float myPR, int systemIndex) {
-        string dropId = null;
         string sClass = enemyClass.ToString().ToLower().ToUpperFirstLetter();
 
         float baseStep = expFragBaseStep / enemyPR;
@@ -860,10 +859,7 @@ public partial class ConfigManager : MonoBehaviour {
         }
 
 
-        dropId = ids[EvneLin.Utils.RollChance(weights)];
-
-
-        return dropId;
+        return ids[EvneLin.Utils.RollChance(weights)];
     }
     public static bool UseHeroExpFrag(string heroId, string fragId, int amount = 1, bool save=true) {
         bool ok = false;
